@@ -118,8 +118,8 @@ public class Platformer_FlyingAI : MonoBehaviour{
 		}
 		else if(timeToSpawn < Time.time && spawnedNum < spawnQuantity){ 
 			//else normaly spawn something
-			int numToSpawn = UnityEngine.Random.Range(0, spawnMaxAtOnce);
-			// The integer Random.Range excludes the max, so spawnMaxAtOnce 2 yields 0 or 1. On
+			int numToSpawn = UnityEngine.Random.Range(0, spawnMaxAtOnce + 1);
+			// The integer Random.Range excludes the max, hence the + 1: 0 to spawnMaxAtOnce. On
 			// zero the timer isn't reset, so the next step tries again.
 			for(int i=0; i < numToSpawn; i++){
 				int which = UnityEngine.Random.Range(0, spawnPrefabs.Length);
@@ -141,15 +141,17 @@ public class Platformer_FlyingAI : MonoBehaviour{
 	public void Rest(){
 		if(currentStateDuration < Time.time){
 			rigidbody.isKinematic = true;
+			// Takes off once; the climb's end switches back to Patrol.
+			actionDelegateFunction = delegate {};
 			StartCoroutine(StartCoroutine_TakeOff());
 		}
 	}
 	
 	public IEnumerator StartCoroutine_TakeOff(){
 		while(Mathf.Abs((transform.position.y) - initialHeight) > 0.05f){
-			// The factor shrinks as movementSpeed grows. At speed 10 and 60 fps, each frame closes
-			// about 0.17% of the gap, so the climb slows near the target.
-			float newHeight = Mathf.Lerp(transform.position.y, initialHeight, Time.deltaTime/movementSpeed);
+			// The factor grows with movementSpeed. At speed 10 and 60 fps, each frame closes
+			// about 17% of the gap, so the climb slows near the target.
+			float newHeight = Mathf.Lerp(transform.position.y, initialHeight, Time.deltaTime*movementSpeed);
 			Vector3 newPosition = transform.position;
 			newPosition.y = newHeight;
 			transform.position = newPosition;
@@ -170,8 +172,7 @@ public class Platformer_FlyingAI : MonoBehaviour{
 	}
 	
 	public void Patrol(){
-		// Speed is truncated: 10.7 moves at 10.
-		Move((int)movementSpeed);
+		Move(movementSpeed);
 		if(currentStateDuration < Time.time){
 			// Negating yaw reverses facing: 270 becomes -90, which is 90, so -X turns to +X.
 			float newRotation = -transform.localEulerAngles.y;
@@ -188,7 +189,7 @@ public class Platformer_FlyingAI : MonoBehaviour{
 	#endregion
 	
 	#region other scripts
-	public void Move(int speed){
+	public void Move(float speed){
 		RaycastHit hit = new RaycastHit();
 		GameObject target = null;
 		

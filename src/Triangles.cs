@@ -10,6 +10,9 @@ public class Triangles : MonoBehaviour
     [NonSerialized]
     public static int currentTris;
 
+    [NonSerialized]
+    public static int currentWidth;
+
     public static bool HasMeshes()
     {
         // True only when the array exists and no slot is null, so a partly destroyed set forces a
@@ -36,9 +39,9 @@ public class Triangles : MonoBehaviour
 
     public static Mesh[] GetMeshes(int totalWidth, int totalHeight)
     {
-        // The cache is keyed only on the cell count width*height, so any grid with the same
-        // product reuses the meshes.
-        if(HasMeshes() && (currentTris == totalWidth * totalHeight))
+        // The cache is keyed on the cell count and the width, so only the same grid reuses the
+        // meshes.
+        if(HasMeshes() && (currentTris == totalWidth * totalHeight) && (currentWidth == totalWidth))
             return(meshes);
         
         // 21666 triangles per mesh at three vertices each gives 64998 vertices, below Unity's
@@ -46,6 +49,7 @@ public class Triangles : MonoBehaviour
         int maxVertCount = 65000 / 3;
         int tris = totalWidth * totalHeight;
         currentTris = tris;
+        currentWidth = totalWidth;
         
         // Example: a 200x200 grid is 40000 triangles, which needs ceil(40000/21666) = 2 meshes of
         // 21666 and 18334.
