@@ -20,7 +20,7 @@ AI_State State(AI_Action type, float duration) => new AI_State { type = type, du
 
 GameObject carrier = Make("Carrier", "Enemy", 0, 5);
 var ai = carrier.AddComponent<Platformer_FlyingAI>();
-ai.aiStates = new[] { State(AI_Action.Patrol, 4), State(AI_Action.Rest, 1.5f), State(AI_Action.Die, 1) };
+ai.aiStates = new[] { State(AI_Action.Patrol, 2), State(AI_Action.Rest, 1.5f), State(AI_Action.Die, 1) };
 ai.animatedObject = new GameObject("Model").AddComponent<Animation>();
 ai.animatedObject.transform.parent = carrier.transform;
 ai.movementSpeed = 2;
