@@ -30,6 +30,8 @@ public class Object {
 	public static implicit operator bool(Object o) => Alive(o);
 	public static bool operator ==(Object a, Object b) => !Alive(a) && !Alive(b) || ReferenceEquals(a, b);
 	public static bool operator !=(Object a, Object b) => !(a == b);
+	public override bool Equals(object o) => base.Equals(o);
+	public override int GetHashCode() => base.GetHashCode();
 
 	public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) {
 		var source = (GameObject)original;
