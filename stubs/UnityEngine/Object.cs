@@ -98,8 +98,11 @@ public class GameObject : Object {
 	}
 
 	int Broadcast(string methodName, object parameter) =>
-		components.OfType<MonoBehaviour>().ToList().Count(s => s.Send(methodName, parameter))
-		+ transform.children.Sum(child => child.Broadcast(methodName, parameter));
+		Send(methodName, parameter) + transform.children.Sum(child => child.Broadcast(methodName, parameter));
+
+	// Calls the method on every script of this object; returns how many have it.
+	internal int Send(string methodName, object parameter) =>
+		components.OfType<MonoBehaviour>().ToList().Count(s => s.Send(methodName, parameter));
 }
 
 public class Component : Object {

@@ -116,7 +116,6 @@ public static class Physics {
 
 	static void Tell(Collider receiver, Collider other, Vector3 normal, string message) {
 		var collision = new Collision { gameObject = other.gameObject, contacts = new[] { new ContactPoint { normal = normal } } };
-		foreach (MonoBehaviour script in receiver.gameObject.components.OfType<MonoBehaviour>().ToList())
-			script.Send(message, collision);
+		receiver.gameObject.Send(message, collision);
 	}
 }
