@@ -116,7 +116,8 @@ public class Tests {
 			Assert.Single(Clones(ai));
 			return frames;
 		}
-		Assert.True(Climb(4) < Climb(2));
+		// One take-off: each frame closes 0.02 * speed of the gap of 3, until 0.05 is left.
+		Assert.Equal(new[] { 50, 101 }, new[] { Climb(4), Climb(2) });
 	}
 
 	[Fact]
