@@ -16,9 +16,10 @@ public class DamageFX : MonoBehaviour {
 		if(!fx)
 			fx = gameObject.GetComponent(typeof(ParticleSystem)) as ParticleSystem;
 		
-		// Particles then appear only when ApplyDamage plays them. Needs fx assigned or a
-		// ParticleSystem on this object.
+		// Play on awake has already started it, so it stops here. Particles then appear only when
+		// ApplyDamage plays them. Needs fx assigned or a ParticleSystem on this object.
 		fx.playOnAwake = false;
+		fx.Stop();
 
 		if(blinkingObject)
 			initialObjectColor = blinkingObject.material.color;

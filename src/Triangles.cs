@@ -44,6 +44,9 @@ public class Triangles : MonoBehaviour
         if(HasMeshes() && (currentTris == totalWidth * totalHeight) && (currentWidth == totalWidth))
             return(meshes);
         
+        // DontSave meshes stay in memory until destroyed, so the old set goes first.
+        Cleanup();
+        
         // 21666 triangles per mesh at three vertices each gives 64998 vertices, below Unity's
         // 65535 limit for 16-bit indices.
         int maxVertCount = 65000 / 3;

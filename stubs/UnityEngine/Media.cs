@@ -15,8 +15,10 @@ public class Renderer : Component {
 }
 
 public class ParticleSystem : Component {
-	public bool playOnAwake = true, isPlaying;
+	// Plays once added, as play on awake starts it before Start.
+	public bool playOnAwake = true, isPlaying = true;
 	public void Play(bool withChildren) => isPlaying = true;
+	public void Stop() => isPlaying = false;
 }
 
 public class AnimationClip : Object {}
