@@ -148,7 +148,7 @@ public class Platformer_FlyingAI : MonoBehaviour{
 	}
 	
 	public IEnumerator StartCoroutine_TakeOff(){
-		while(Mathf.Abs((transform.position.y) - initialHeight) > 0.05f){
+		while(Mathf.Abs(transform.position.y - initialHeight) > 0.05f){
 			// The factor grows with movementSpeed. At speed 10 and 60 fps, each frame closes
 			// about 17% of the gap, so the climb slows near the target.
 			float newHeight = Mathf.Lerp(transform.position.y, initialHeight, Time.deltaTime*movementSpeed);
@@ -191,7 +191,6 @@ public class Platformer_FlyingAI : MonoBehaviour{
 	#region other scripts
 	public void Move(float speed){
 		RaycastHit hit = new RaycastHit();
-		GameObject target = null;
 		
 		// moving
 		transform.Translate(Vector3.forward * speed * Time.deltaTime);

@@ -17,17 +17,17 @@ public class Triangles : MonoBehaviour
     {
         // True only when the array exists and no slot is null, so a partly destroyed set forces a
         // rebuild.
-        return((null != meshes) && ((0 == Array.FindAll(meshes, item => item == null).Length)));
+        return((null != meshes) && (0 == Array.FindAll(meshes, item => item == null).Length));
     }
 
     public static void Cleanup()
     {
-        if((null == meshes))
+        if(null == meshes)
             return;
         
         for(int i = 0; i < meshes.Length; i ++)
         {
-            if((null != meshes[i]))
+            if(null != meshes[i])
             {
                 DestroyImmediate(meshes[i]);
                 meshes[i] = null;
@@ -56,7 +56,7 @@ public class Triangles : MonoBehaviour
         
         // Example: a 200x200 grid is 40000 triangles, which needs ceil(40000/21666) = 2 meshes of
         // 21666 and 18334.
-        int meshCount = (int)Mathf.CeilToInt(1.0F * tris / (1.0F * maxVertCount));
+        int meshCount = Mathf.CeilToInt(1.0F * tris / (1.0F * maxVertCount));
         meshes = new Mesh[meshCount];
         
         int iter = 0;
@@ -65,7 +65,7 @@ public class Triangles : MonoBehaviour
         for(iter = 0; iter < tris; iter += maxVertCount, meshIndex ++)
         {
             // Every chunk is full except the last, which takes the remainder.
-            int triCount = (int)Mathf.FloorToInt(Mathf.Clamp(tris - iter, 0, maxVertCount));
+            int triCount = Mathf.FloorToInt(Mathf.Clamp(tris - iter, 0, maxVertCount));
             meshes[meshIndex] = GetMesh(triCount, iter, totalWidth, totalHeight);
         }
         
@@ -82,8 +82,6 @@ public class Triangles : MonoBehaviour
         var uv2 = new Vector2[triCount * 3];
         var indices = new int[triCount * 3];
         
-        float size = 0.0075F;
-
         for(int iter = 0; iter < triCount; iter ++)
         {
             int idx = iter * 3;
