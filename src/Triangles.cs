@@ -49,23 +49,23 @@ public class Triangles : MonoBehaviour
         
         // 21666 triangles per mesh at three vertices each gives 64998 vertices, below Unity's
         // 65535 limit for 16-bit indices.
-        int maxVertCount = 65000 / 3;
+        int maxTriCount = 65000 / 3;
         int tris = totalWidth * totalHeight;
         currentTris = tris;
         currentWidth = totalWidth;
         
         // Example: a 200x200 grid is 40000 triangles, which needs ceil(40000/21666) = 2 meshes of
         // 21666 and 18334.
-        int meshCount = Mathf.CeilToInt(1.0F * tris / (1.0F * maxVertCount));
+        int meshCount = Mathf.CeilToInt(1.0F * tris / (1.0F * maxTriCount));
         meshes = new Mesh[meshCount];
         
         int iter = 0;
         int meshIndex = 0;
         
-        for(iter = 0; iter < tris; iter += maxVertCount, meshIndex ++)
+        for(iter = 0; iter < tris; iter += maxTriCount, meshIndex ++)
         {
             // Every chunk is full except the last, which takes the remainder.
-            int triCount = Mathf.FloorToInt(Mathf.Clamp(tris - iter, 0, maxVertCount));
+            int triCount = Mathf.FloorToInt(Mathf.Clamp(tris - iter, 0, maxTriCount));
             meshes[meshIndex] = GetMesh(triCount, iter, totalWidth, totalHeight);
         }
         
