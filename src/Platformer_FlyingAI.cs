@@ -40,7 +40,7 @@ public class Platformer_FlyingAI : MonoBehaviour{
 		// Faces -X (yaw 270). Turning negates the yaw.
 		transform.rotation = Quaternion.LookRotation(Vector3.left);
 		timeToSpawn = Time.time + spawnFrequency;	
-		// Height that StartCoroutine_TakeOff returns to.
+		// Height that TakeOff returns to.
 		initialHeight = transform.position.y;
 		
 		ChangeActionTo(AI_Action.Patrol);
@@ -143,11 +143,11 @@ public class Platformer_FlyingAI : MonoBehaviour{
 			rigidbody.isKinematic = true;
 			// Takes off once; the climb's end switches back to Patrol.
 			actionDelegateFunction = delegate {};
-			StartCoroutine(StartCoroutine_TakeOff());
+			StartCoroutine(TakeOff());
 		}
 	}
 	
-	public IEnumerator StartCoroutine_TakeOff(){
+	public IEnumerator TakeOff(){
 		while(Mathf.Abs(transform.position.y - initialHeight) > 0.05f){
 			// The factor grows with movementSpeed. At speed 10 and 60 fps, each frame closes
 			// about 17% of the gap, so the climb slows near the target.
