@@ -266,13 +266,13 @@ public class Platformer_FlyingAI : MonoBehaviour{
 [Serializable]
 public class AI_State{
 	public AI_Action type;
+	/// <summary>
+	/// Duration is in seconds and read from the first state matching an action.
+	/// </summary>
 	public float duration;
 	
 	//self-explanatory
 	public AnimationClip animationClip;
 	public AudioClip sound;
-	/// <summary>
-	/// Duration is in seconds and read from the first state matching an action.
-	/// </summary>
 	public bool loopSound;
 }
