@@ -23,7 +23,7 @@ public class Platformer_FlyingAI : MonoBehaviour{
 	
 	private AI_Action currentAction; //Current AI action
 	private int currentStateId; // to which of these states we are switching to
-	private float currentStateDuration;
+	private float currentStateEndTime;
 	private Action actionDelegateFunction;
 	
 	private float timeToSpawn;
@@ -69,8 +69,7 @@ public class Platformer_FlyingAI : MonoBehaviour{
 			}
 		}
 		currentAction = newAction;
-		// An absolute end time, not a length.
-		currentStateDuration = Time.time + aiStates[currentStateId].duration;
+		currentStateEndTime = Time.time + aiStates[currentStateId].duration;
 		
 		//animation
 		if(aiStates[currentStateId].animationClip)
@@ -139,7 +138,7 @@ public class Platformer_FlyingAI : MonoBehaviour{
 	}
 	
 	public void Rest(){
-		if(currentStateDuration < Time.time){
+		if(currentStateEndTime < Time.time){
 			rigidbody.isKinematic = true;
 			// Takes off once; the climb's end switches back to Patrol.
 			actionDelegateFunction = delegate {};
@@ -173,7 +172,7 @@ public class Platformer_FlyingAI : MonoBehaviour{
 	
 	public void Patrol(){
 		Move(movementSpeed);
-		if(currentStateDuration < Time.time){
+		if(currentStateEndTime < Time.time){
 			// Negating yaw reverses facing: 270 becomes -90, which is 90, so -X turns to +X.
 			float newRotation = -transform.localEulerAngles.y;
 			Vector3 newRotationV= transform.localEulerAngles;
